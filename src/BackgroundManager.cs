@@ -1,0 +1,62 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps each child scroller's starting speed so the background can be put back to it later.
+/// </summary>
+public class BackgroundManager : MonoBehaviour {
+
+    private GameObject[] Childs;
+    private float[] StartSpeeds;
+    private float[] CurrentSpeeds;
+
+    public GameObject Overlay;
+
+    // Use this for initialization
+    void Awake ()
+    {
+        // Both arrays are sized by the child count, so every child must carry an OffsetScroller or
+        // Awake throws.
+        StartSpeeds = new float[transform.childCount];
+        Childs = new GameObject[transform.childCount];
+
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Childs[i] = transform.GetChild(i).gameObject;
+            StartSpeeds[i] = transform.GetChild(i).GetComponent<OffsetScroller>().scrollSpeed;
+        }
+
+        // Takes the first sprite tagged "Overlay"; if none exists, Overlay stays null and the
+        // SetActive call below throws.
+        var FloorsInScene = FindObjectsOfType<SpriteRenderer>();
+
+        for (int i = 0; i < FloorsInScene.Length; i++)
+        {
+            if(FloorsInScene[i].CompareTag("Overlay"))
+            {
+                Overlay = FloorsInScene[i].gameObject;
+                break;
+            }
+        }
+
+        Overlay.SetActive(false);
+    }
+
+    public void SetBackgroundSpeed(float speed)
+    {
+    }
+
+    public void ResetBackgroundSpeed()
+    {
+        // Childs and StartSpeeds share indices, so each scroller gets back the speed it had in
+        // Awake.
+        for (int i = 0; i < Childs.Length; ++i)
+        {
+            Childs[i].GetComponent<OffsetScroller>().SetScrollSpeed(StartSpeeds[i]);
+        }
+    }
+
+    public void PauseBackground(bool pause)
+    {
+
+    }
+}
