@@ -36,6 +36,8 @@ public class ScoreManager : MonoBehaviour
     public Text ScoreText;
     public Text NameText;
     #endregion
+    [Tooltip("Base address of the highscore server.")]
+    public string ScoreServerURL = "https://scores.example/index.php/highscore/";
     #region ThreadingVariables
     Thread clientThread;
     bool stoppingThread = false;
@@ -217,7 +219,7 @@ public class ScoreManager : MonoBehaviour
     }
     IEnumerator GetScore()
     {
-        using (UnityWebRequest www = UnityWebRequest.Get("https://scores.example/index.php/highscore/getScores/all/1000000000000"))
+        using (UnityWebRequest www = UnityWebRequest.Get(ScoreServerURL + "getScores/all/1000000000000"))
         {
             www.certificateHandler = new AcceptAllCertificatesSignedWithASpecificKeyPublicKey();
             yield return www.SendWebRequest();
@@ -261,7 +263,7 @@ public class ScoreManager : MonoBehaviour
         form.AddField("password", password);
         form.AddField("score", Highscore);
 
-        using (UnityWebRequest www = UnityWebRequest.Post("https://scores.example/index.php/highscore/setScore/" + userName, form))
+        using (UnityWebRequest www = UnityWebRequest.Post(ScoreServerURL + "setScore/" + userName, form))
         {
             www.certificateHandler = new AcceptAllCertificatesSignedWithASpecificKeyPublicKey();
             yield return www.SendWebRequest();
