@@ -43,6 +43,10 @@ public class BackgroundManager : MonoBehaviour {
 
     public void SetBackgroundSpeed(float speed)
     {
+        for (int i = 0; i < Childs.Length; ++i)
+        {
+            Childs[i].GetComponent<OffsetScroller>().SetScrollSpeed(speed);
+        }
     }
 
     public void ResetBackgroundSpeed()
@@ -57,6 +61,10 @@ public class BackgroundManager : MonoBehaviour {
 
     public void PauseBackground(bool pause)
     {
-
+        // A stopped scroller puts its texture back to the offset it started with.
+        for (int i = 0; i < Childs.Length; ++i)
+        {
+            Childs[i].GetComponent<OffsetScroller>().enabled = !pause;
+        }
     }
 }
