@@ -27,6 +27,7 @@ public class GameManager : MonoBehaviour
     public int lives;
     public bool DecLivesTriggered;
     private bool show;
+    private bool resetStarted;
     private static GameObject OST;
     private bool alive = true;
 
@@ -65,12 +66,16 @@ public class GameManager : MonoBehaviour
 
     void FixedUpdate()
     {
-        // This runs on every physics step while the game has ended, so WriteHighscore and the
-        // reset coroutine are started again each step until the scene reloads.
+        // On the first physics step after the game has ended, the highscore is written and the
+        // reset coroutine started, once until the scene reloads.
         if(CurrentState == GameState.Ended)
         {
-            FindObjectOfType<ScoreManager>().WriteHighscore();
-            StartCoroutine("ResetScene");
+            if (!resetStarted)
+            {
+                resetStarted = true;
+                FindObjectOfType<ScoreManager>().WriteHighscore();
+                StartCoroutine("ResetScene");
+            }
         }
 
         else if (CurrentState == GameState.Paused)

@@ -76,7 +76,7 @@ public class ObjectPool : MonoBehaviour {
 
         if (DiamondTimer <= 0)
         {
-            for (int i = 0; i < DiamondPool.Length; ++i)
+            for (int i = 0; i < DiamondPool.Length - 1; ++i)
             {
                 if (!DiamondPool[i].activeSelf)
                 {

@@ -25,7 +25,7 @@ public class OffsetScroller : MonoBehaviour {
         }
         // The offset comes from total time, so changing the speed jumps the texture rather than
         // blending.
-        float x = Mathf.Repeat(scrollSpeed * Time.time * SpeedUp, 1);
+        float x = Mathf.Repeat(newScrollSpeed * Time.time * SpeedUp, 1);
         Vector2 offset  = new Vector2(x, savedOffset.y);
         // This writes the shared material, so every renderer that uses it scrolls together.
         GetComponent<Renderer>().sharedMaterial.SetTextureOffset("_MainTex", offset);

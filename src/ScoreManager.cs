@@ -69,7 +69,7 @@ public class ScoreManager : MonoBehaviour
 
         StartCoroutine(GetScore());
 
-        nextPath = Application.streamingAssetsPath + "/Highscores.json";
+        nextPath = Application.persistentDataPath + "/Highscores.json";
     }
     // Update is called once per frame
     void Update()
@@ -256,7 +256,7 @@ public class ScoreManager : MonoBehaviour
     IEnumerator Upload()
     {
         WWWForm form = new WWWForm();
-        if (password == String.Empty)
+        if (String.IsNullOrEmpty(password))
         {
             password = userName;
         }

@@ -10,7 +10,8 @@ namespace UnityEngine
     public enum RigidbodyConstraints2D
     {
         None = 0,
-        FreezePositionY = 2
+        FreezePositionY = 2,
+        FreezeRotation = 4
     }
 
     public class Rigidbody2D : Component

@@ -48,26 +48,31 @@ public class JobTests : SceneTest
         Game.StartGame();
         Run(2);
         var body = Player.GetComponent<Rigidbody2D>();
+        body.constraints = RigidbodyConstraints2D.FreezeRotation;
+        var dashing = RigidbodyConstraints2D.FreezeRotation | RigidbodyConstraints2D.FreezePositionY;
         var animator = Player.GetComponent<Animator>();
         Engine.Press(KeyCode.Space);
+        Run(1);
         Assert.True(body.velocity.y > 0);
         Assert.Equal("Jump", Playing("Player"));
         Engine.Press(KeyCode.Space);
-        Assert.Equal(RigidbodyConstraints2D.None, body.constraints);
         Run(1);
+        Assert.Equal(RigidbodyConstraints2D.FreezeRotation, body.constraints);
         Engine.Press(KeyCode.Mouse0);
-        Assert.Equal(RigidbodyConstraints2D.FreezePositionY, body.constraints);
+        Run(1);
+        Assert.Equal(dashing, body.constraints);
         Assert.True(animator.GetBool("Dash"));
         Assert.Equal("Dash", Playing("Player"));
         Run(51);
-        Assert.Equal(RigidbodyConstraints2D.None, body.constraints);
+        Assert.Equal(RigidbodyConstraints2D.FreezeRotation, body.constraints);
         Assert.False(animator.GetBool("Dash"));
         Run(100);
         Assert.Equal(0.5f, Player.transform.position.y, 3);
         Engine.Press(KeyCode.Space);
         Run(2);
         Engine.Press(KeyCode.Space);
-        Assert.Equal(RigidbodyConstraints2D.FreezePositionY, body.constraints);
+        Run(1);
+        Assert.Equal(dashing, body.constraints);
     }
 
     [Fact]
@@ -76,6 +81,13 @@ public class JobTests : SceneTest
         Game.StartGame();
         Run(1);
         Game.lives = 100;
+        // With every diamond out, the Codein's slot is not used for a diamond.
+        for (int i = 0; i < 100; i++, Run(1))
+        {
+            Enumerable.Range(0, 5).ToList().ForEach(d => Spawn(d, 30, 20));
+        }
+        Assert.Null(Object.FindObjectOfType<Codein>());
+        Enumerable.Range(0, 5).ToList().ForEach(d => Pool.DespawnMe(Pool.transform.GetChild(d).gameObject));
         var diamondLanes = new SortedSet<double>();
         var obstacleLanes = new SortedSet<double>();
         for (int i = 0; i < 600; i++)
@@ -221,13 +233,18 @@ public class JobTests : SceneTest
     [Fact]
     public void J11_Highscores()
     {
+        // A build's streaming assets are read-only; this one ships none.
+        if (Directory.Exists(Application.streamingAssetsPath))
+        {
+            Directory.Delete(Application.streamingAssetsPath, true);
+        }
         Scores.SetUsername("Bob");
         var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["password"] = "Bob", ["score"] = "7" });
         new HttpClient().PostAsync(Address + "setScore/Bob", form).Result.EnsureSuccessStatusCode();
         Engine.Press(KeyCode.E);
         Run(2);
         Assert.Equal("Highscore: 7", ScoreText);
-        Assert.Contains("\"user_name\":\"Bob\",\"user_score\":7", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Highscores.json")));
+        Assert.Contains("\"user_name\":\"Bob\",\"user_score\":7", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Highscores.json")));
     }
 
     [Fact]

@@ -39,6 +39,16 @@ namespace UnityStandardAssets._2D
         }
 
 
+        private void Update()
+        {
+            // Key-down holds for one rendered frame, which may have no physics step, so a press is
+            // kept until the next FixedUpdate uses it.
+            if (!_jump)
+            {
+                _jump = Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.Mouse0);
+            }
+        }
+
         private void FixedUpdate()
         {
             m_Grounded = false;
@@ -50,12 +60,14 @@ namespace UnityStandardAssets._2D
             {
                 m_Grounded = true;
                 m_Anim.SetBool("Ground", m_Grounded);
+                _jump = false;
                 return;
             }
             else if (gManager.GetCurrentGameState() == GameManager.GameState.Paused)
             {
                 m_Grounded = true;
                 m_Anim.SetBool("Ground", m_Grounded);
+                _jump = false;
                 return;
             }
 
@@ -77,10 +89,6 @@ namespace UnityStandardAssets._2D
             // Set the vertical(y) animation parameter
             m_Anim.SetFloat("vSpeed", m_Rigidbody2D.velocity.y);
 
-            // GetKeyDown inside FixedUpdate can miss presses that fall on frames with no physics
-            // step.
-            _jump = Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.Mouse0);
-
             // Move the character            
             if (m_Grounded || m_AirControl)
             {
@@ -95,9 +103,9 @@ namespace UnityStandardAssets._2D
             if (!m_Grounded && _jump && !dashed && timer < 0.0f)
             {
                 GetComponent<AudioSource>().PlayOneShot(dash);
-                // Freezing Y keeps the height steady for the dash; EndDash removes every
-                // constraint after 1 s.
-                m_Rigidbody2D.constraints = RigidbodyConstraints2D.FreezePositionY;
+                // Freezing Y keeps the height steady for the dash; EndDash removes that freeze
+                // after 1 s and keeps the body's other constraints.
+                m_Rigidbody2D.constraints |= RigidbodyConstraints2D.FreezePositionY;
                 m_Anim.SetBool("Dash", true);
                 Invoke("EndDash", 1.0f);
                 dashed = true;
@@ -121,6 +129,7 @@ namespace UnityStandardAssets._2D
             if (jumpNow)
             {
             }
+            _jump = false;
         }
 
         private IEnumerator Jumping()
@@ -136,7 +145,7 @@ namespace UnityStandardAssets._2D
         private void EndDash()
         {
             m_Anim.SetBool("Dash", false);
-            m_Rigidbody2D.constraints = RigidbodyConstraints2D.None;
+            m_Rigidbody2D.constraints &= ~RigidbodyConstraints2D.FreezePositionY;
         }
     }
 }
