@@ -36,11 +36,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>
-        /// Shipped with a build and only read from, so the stand-in creates no such folder.
-        /// </summary>
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-
         public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "PersistentData")).FullName;
 
         public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);

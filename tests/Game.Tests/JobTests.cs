@@ -233,11 +233,6 @@ public class JobTests : SceneTest
     [Fact]
     public void J11_Highscores()
     {
-        // A build's streaming assets are read-only; this one ships none.
-        if (Directory.Exists(Application.streamingAssetsPath))
-        {
-            Directory.Delete(Application.streamingAssetsPath, true);
-        }
         Scores.SetUsername("Bob");
         var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["password"] = "Bob", ["score"] = "7" });
         new HttpClient().PostAsync(Address + "setScore/Bob", form).Result.EnsureSuccessStatusCode();
