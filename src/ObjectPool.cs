@@ -40,12 +40,12 @@ public class ObjectPool : MonoBehaviour {
 
         for (int i = 0; i < iDiamondsInPool - 1; i++)
         {
-            GameObject pObject = Instantiate(DiamondPrefab, transform) as GameObject;
+            GameObject pObject = Instantiate(DiamondPrefab, transform);
             DiamondPool[i]     = pObject;
             pObject.SetActive(false);
         }
 
-        GameObject pCodein = Instantiate(CodeinPrefab, transform) as GameObject;
+        GameObject pCodein = Instantiate(CodeinPrefab, transform);
         DiamondPool[iDiamondsInPool - 1] = pCodein;
         pCodein.SetActive(false);
 
@@ -53,7 +53,7 @@ public class ObjectPool : MonoBehaviour {
 
         for (int i = 0; i < iObstaclesInPool; i++)
         {
-            GameObject pObject = Instantiate(ObstaclePrefab, transform) as GameObject;
+            GameObject pObject = Instantiate(ObstaclePrefab, transform);
             ObstaclePool[i] = pObject;
             pObject.SetActive(false);
         }
