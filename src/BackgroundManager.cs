@@ -27,13 +27,13 @@ public class BackgroundManager : MonoBehaviour {
 
         // Takes the first sprite tagged "Overlay"; if none exists, Overlay stays null and the
         // SetActive call below throws.
-        var FloorsInScene = FindObjectsOfType<SpriteRenderer>();
+        var SpritesInScene = FindObjectsOfType<SpriteRenderer>();
 
-        for (int i = 0; i < FloorsInScene.Length; i++)
+        for (int i = 0; i < SpritesInScene.Length; i++)
         {
-            if(FloorsInScene[i].CompareTag("Overlay"))
+            if(SpritesInScene[i].CompareTag("Overlay"))
             {
-                Overlay = FloorsInScene[i].gameObject;
+                Overlay = SpritesInScene[i].gameObject;
                 break;
             }
         }
